@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds a list of stage prefabs.
+/// </summary>
+public class StageContainer : MonoBehaviour {
+
+	public GameObject[] stage;
+
+}
