@@ -221,14 +221,12 @@ public class main_menu : MonoBehaviour//メインメニュー(title画面)
         }
         else
         {
-            // Offline path: the file is compared with stageVersion, which was already taken from
-            // this same file, so the check below passes only while no file existed earlier in this
-            // method.
+            // Offline path: the saved file is used when it is newer than the stage prefabs built in.
             if (File.Exists(Application.persistentDataPath + "/StageInfoRes.json"))
             {
                 Debug.Log("load file & version");
                 JsonUtility.FromJsonOverwrite(File.ReadAllText(Application.persistentDataPath + "/StageInfoRes.json"), serverInfoRes);
-                if (serverInfoRes.stageVersion > stageVersion)
+                if (serverInfoRes.stageVersion > GameConfig.STAGE_VERSION)
                 {
                     load = true;
                     var stage = ScriptableObject.CreateInstance<StageInfoRes>();
