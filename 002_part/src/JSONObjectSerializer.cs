@@ -77,9 +77,8 @@ public class JSONObjectSerializer {
 		case TypeCode.UInt32:
 		case TypeCode.Int64:
 		case TypeCode.UInt64:
-			// The text form keeps the full value for 64-bit types. Convert.ToInt32 throws
-			// OverflowException for values outside Int32, for example a long of 3000000000.
-			return JSONObject.CreateJSONNumber(Convert.ToInt32(sourceData), sourceData.ToString());
+			// The text form keeps the full value for 64-bit types.
+			return JSONObject.CreateJSONNumber(Convert.ToInt64(sourceData), sourceData.ToString());
 		case TypeCode.Single:
 			return JSONObject.CreateJSONNumber((float)sourceData, sourceData.ToString());
 		case TypeCode.Double:
