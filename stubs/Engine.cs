@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop, input, time, cameras and scene loading: the host calls
-// Engine.Frame for each frame and registers the scene builders (shared/engine.md, "One frame").
+// Engine.Frame for each frame and registers the scene builders.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 // Stand-in for Unity's object model (UnityEngine.Object, GameObject, Component, Transform,
 // MonoBehaviour): plain headless objects with the messages, Instantiate and lifecycle that
-// shared/engine.md describes. No renderer, no physics engine, no editor.
+// the scripts use. No renderer, no physics engine, no editor.
 using System;
 using System.Collections;
 using System.Collections.Generic;

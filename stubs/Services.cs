@@ -1,6 +1,6 @@
 // Stand-in for Unity's services, assets and plain components: log, prefs, files, JSON (handed on
 // to Newtonsoft.Json), web requests, sound (printed, as the sound device's stand-in), colliders,
-// UI and attributes (shared/engine.md, "Services").
+// UI and attributes.
 using System;
 using System.Collections.Generic;
 using System.IO;
