@@ -65,8 +65,12 @@ public class stage_tests
     public void Navigation_moves_between_stages_and_logs_the_counts()
     {
         host.Begin(cleared: 1);
-        host.Play("click stage1", "click skip");
-        Assert.Equal(2, stage.stage_N);
+        host.Play("click stage1", "click previous");
+        Assert.Equal((1, false, "holder4(Clone) 180 True 0 -4 1 True"), (stage.stage_N, host.Find("previous") != null, Board()));
+        host.Play("click skip", "click skip", "click skip");
+        Assert.Equal((3, false), (stage.stage_N, host.Find("skip") != null));
+        host.Play("click previous");
+        Assert.Equal((2, true, true), (stage.stage_N, host.Find("previous") != null, host.Find("skip") != null));
         host.Play("click previous", "click reset", "click home");
         Assert.DoesNotContain("Flurry quit", host.Output);
         host.Play("click stage1", "click next");

@@ -165,6 +165,8 @@ public class stage : MonoBehaviour {
 
 	void changeStage()
     {
+		preB.SetActive (stage_N > 1);
+		skipB.SetActive (stage_N < stageInfoRes.stage.Length);
         if (!main_menu.load)
         {
 			Debug.Log ("not load");
@@ -172,7 +174,7 @@ public class stage : MonoBehaviour {
 			instan_holder ();
 			stage_num_img.instance.change_stage_num ();
             // Both branches index the prefab list with stage_N - 1, so stage_N has to stay between
-            // 1 and the number of prefabs. skip and previous do not check this.
+            // 1 and the number of prefabs. preB and skipB are shown only where they lead to a stage.
             instan = stageInfoRes.stage[stage_N - 1];
             type = stageInfoRes.stage[stage_N - 1].GetComponent<stagehint>().type;
 			if (PlayerPrefs.GetInt ("stage" + stage_N) == 1) {
