@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 
@@ -49,12 +50,17 @@ namespace UnityEngine
 
     /// <summary>
     /// Starts an HTTP GET at once.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
+        readonly CancellationTokenSource cancel = new CancellationTokenSource();
         readonly Task<string> request;
 
-        public WWW(string url) { request = client.GetStringAsync(url); }
+        public WWW(string url) { request = client.GetStringAsync(url, cancel.Token); }
+
+        /// <summary>
+        /// Cancels the request if it still runs.</summary>
+        public void Dispose() { cancel.Cancel(); cancel.Dispose(); }
 
         public bool isDone { get { return request.IsCompleted; } }
         public string error { get { return request.IsCompleted && !request.IsCompletedSuccessfully ? request.Exception?.GetBaseException().Message ?? "canceled" : null; } }

@@ -14,9 +14,10 @@ public class title_tests
     {
         string file = host.Exported();
         host.Begin(host.Serve(file), file.Replace("\"stageVersion\": 3", "\"stageVersion\": 2"));
-        host.Loaded();
+        main_menu menu = host.Loaded();
         Assert.True(main_menu.load);
         Assert.Equal(file, File.ReadAllText(host.SavedFile));
+        Assert.Equal(new[] { 4.5f, 4f, 4f }, menu.stageInfoRes.serverStageDetail.Select(d => d.serverStageHintDetail[0].posY));
     }
 
     [Fact]
@@ -24,7 +25,9 @@ public class title_tests
     {
         string file = host.Exported();
         host.Begin(host.Serve(file.Replace("\"posX\": 0.0", "\"posX\": 9.0")), file);
-        Assert.Equal(0, host.Loaded().serverInfoRes.serverInfo[0].serverStageDetail.serverStageHintDetail[0].posX);
+        main_menu menu = host.Loaded();
+        Assert.Equal(0, menu.serverInfoRes.serverInfo[0].serverStageDetail.serverStageHintDetail[0].posX);
+        Assert.Equal(0.5f, menu.stageInfoRes.serverStageDetail[0].serverPuzzleDetail[0].sizeX);
         Assert.True(main_menu.load);
         Assert.Equal(file, File.ReadAllText(host.SavedFile));
 

@@ -8,7 +8,7 @@ public class StageInfoRes : ScriptableObject {
 
 	public GameObject[] stage;
 
-	public ServerStageDetail serverStageDetail;
+	public ServerStageDetail[] serverStageDetail;
 
 	/// <summary>
 	/// Writes every stage prefab to StageInfoRes.json, in the format that the JSON loading in stage

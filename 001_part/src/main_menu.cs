@@ -113,12 +113,12 @@ public class main_menu : MonoBehaviour//メインメニュー(title画面)
                 var stage = ScriptableObject.CreateInstance<StageInfoRes>();
                 stage.stage = new GameObject[serverInfoRes.amount];
 
-                // Every pass assigns a fresh detail to the same stage.serverStageDetail, so only
-                // the last serverInfo entry remains afterwards.
+                // Every pass assigns a fresh detail to its own entry of stage.serverStageDetail.
+                stage.serverStageDetail = new ServerStageDetail[serverInfoRes.serverInfo.Count];
                 for (int i = 0; i < serverInfoRes.serverInfo.Count; i++)
                 {
                     var geti = new ServerStageDetail();
-                    stage.serverStageDetail = geti;
+                    stage.serverStageDetail[i] = geti;
                     // Deep-copies hints, pieces and cubes into new objects so the built stage does
                     // not share arrays with serverInfoRes.
                     geti.serverStageHintDetail = new ServerStageHintDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverStageHintDetail.Length];
@@ -174,10 +174,11 @@ public class main_menu : MonoBehaviour//メインメニュー(title画面)
                     var stage = ScriptableObject.CreateInstance<StageInfoRes>();
                     stage.stage = new GameObject[serverInfoRes.amount];
 
+                    stage.serverStageDetail = new ServerStageDetail[serverInfoRes.serverInfo.Count];
                     for (int i = 0; i < serverInfoRes.serverInfo.Count; i++)
                     {
                         var geti = new ServerStageDetail();
-                        stage.serverStageDetail = geti;
+                        stage.serverStageDetail[i] = geti;
                         geti.serverStageHintDetail = new ServerStageHintDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverStageHintDetail.Length];
                         geti.serverPuzzleDetail = new ServerPuzzleDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail.Length];
 
@@ -196,8 +197,9 @@ public class main_menu : MonoBehaviour//メインメニュー(title画面)
                             serverPuzzleDetail.posX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].posX;
                             serverPuzzleDetail.posY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].posY;
                             serverPuzzleDetail.posZ = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].posZ;
-                            // Unlike the newer-server branch, this copy leaves sizeX, sizeY and
-                            // sizeZ at zero.
+                            serverPuzzleDetail.sizeX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].sizeX;
+                            serverPuzzleDetail.sizeY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].sizeY;
+                            serverPuzzleDetail.sizeZ = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].sizeZ;
                             serverPuzzleDetail.colliderOffsetX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].colliderOffsetX;
                             serverPuzzleDetail.colliderOffsetY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].colliderOffsetY;
                             serverPuzzleDetail.colliderSizeX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].colliderSizeX;
@@ -232,10 +234,11 @@ public class main_menu : MonoBehaviour//メインメニュー(title画面)
                     var stage = ScriptableObject.CreateInstance<StageInfoRes>();
                     stage.stage = new GameObject[serverInfoRes.amount];
 
+                    stage.serverStageDetail = new ServerStageDetail[serverInfoRes.serverInfo.Count];
                     for (int i = 0; i < serverInfoRes.serverInfo.Count; i++)
                     {
                         var geti = new ServerStageDetail();
-                        stage.serverStageDetail = geti;
+                        stage.serverStageDetail[i] = geti;
                         geti.serverStageHintDetail = new ServerStageHintDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverStageHintDetail.Length];
                         geti.serverPuzzleDetail = new ServerPuzzleDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail.Length];
 
@@ -254,6 +257,9 @@ public class main_menu : MonoBehaviour//メインメニュー(title画面)
                             serverPuzzleDetail.posX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].posX;
                             serverPuzzleDetail.posY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].posY;
                             serverPuzzleDetail.posZ = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].posZ;
+                            serverPuzzleDetail.sizeX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].sizeX;
+                            serverPuzzleDetail.sizeY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].sizeY;
+                            serverPuzzleDetail.sizeZ = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].sizeZ;
                             serverPuzzleDetail.colliderOffsetX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].colliderOffsetX;
                             serverPuzzleDetail.colliderOffsetY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].colliderOffsetY;
                             serverPuzzleDetail.colliderSizeX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].colliderSizeX;
@@ -275,6 +281,7 @@ public class main_menu : MonoBehaviour//メインメニュー(title画面)
                 }
             }
         }
+        www.Dispose();
         // Set on every path, including when neither the server nor a file provided data.
         isLoaded = true;
     }

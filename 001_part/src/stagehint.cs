@@ -59,6 +59,7 @@ public class stagehint : MonoBehaviour {
 					}
 				}
 			}
+			puzzle = null;
 			// Picks the highest-numbered piece that is not yet placed.
 			for (int i = puzzles.Count - 1; i >= 0; i--) {	
 				if (!puzzles [i]) {
