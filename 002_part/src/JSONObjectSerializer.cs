@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Runtime.Serialization;
 
@@ -26,7 +27,7 @@ public class JSONObjectSerializer {
 
 	private Dictionary<int, JSONObject> internalIdToJSONTable = new Dictionary<int, JSONObject>();
 	private Dictionary<int, Object> internalIdToObjectTable = new Dictionary<int, Object>();
-	private Dictionary<Object, int> objectToInternalIdTable = new Dictionary<Object, int>();
+	private Dictionary<Object, int> objectToInternalIdTable = new Dictionary<Object, int>(ReferenceEqualityComparer.Instance);
 
 	public Func<Type, Object> creatorCallback = Activator.CreateInstance;
 	public Func<Type, string, Type> creatingTypeCallback = defaultCreatingType;
@@ -78,12 +79,12 @@ public class JSONObjectSerializer {
 		case TypeCode.Int64:
 		case TypeCode.UInt64:
 			// The text form keeps the full value for 64-bit types.
-			return JSONObject.CreateJSONNumber(Convert.ToInt64(sourceData), sourceData.ToString());
+			return JSONObject.CreateJSONNumber(Convert.ToDouble(sourceData), Convert.ToString(sourceData, CultureInfo.InvariantCulture));
 		case TypeCode.Single:
-			return JSONObject.CreateJSONNumber((float)sourceData, sourceData.ToString());
+			return JSONObject.CreateJSONNumber((float)sourceData, Convert.ToString(sourceData, CultureInfo.InvariantCulture));
 		case TypeCode.Double:
 		case TypeCode.Decimal:
-			return JSONObject.CreateJSONNumber(Convert.ToDouble(sourceData), sourceData.ToString());
+			return JSONObject.CreateJSONNumber(Convert.ToDouble(sourceData), Convert.ToString(sourceData, CultureInfo.InvariantCulture));
 		case TypeCode.DateTime:
 			return JSONObject.CreateJSONString(((DateTime)sourceData).ToString("o"));
 		case TypeCode.String:
@@ -121,6 +122,21 @@ public class JSONObjectSerializer {
 				return elmJso;
 			} else if(sourceType.IsClass || sourceType.IsValueType) {
 				JSONObject containerJso = JSONObject.CreateJSONObject();
+				// A class instance is written in full once, with its id; where it is met again, only
+				// the id is written, so shared references stay shared and cycles end.
+				if(sourceType.IsClass) {
+					int internalId;
+					if(objectToInternalIdTable.TryGetValue(sourceData, out internalId)) {
+						return JSONObject.CreateJSONNumber(internalId);
+					}
+					internalId = internalIdToObjectTable.Count + 1;
+					while(internalIdToObjectTable.ContainsKey(internalId)) {
+						internalId++;
+					}
+					internalIdToObjectTable.Add(internalId, sourceData);
+					objectToInternalIdTable.Add(sourceData, internalId);
+					containerJso.AddField(INTERNAL_ID_FIELD, JSONObject.CreateJSONNumber(internalId));
+				}
 				foreach(FieldInfo fieldInfo in sourceType.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)) {
 					if(IsSerializeField(fieldInfo)) {
 						try {
@@ -188,12 +204,12 @@ public class JSONObjectSerializer {
 			}
 			// Numbers are parsed from the text form rather than the float, so large integers and
 			// decimals keep their digits, as long as str holds the original number text.
-			return Convert.ChangeType(sourceJSON.str, targetType);
+			return Convert.ChangeType(sourceJSON.str, targetType, CultureInfo.InvariantCulture);
 		case TypeCode.DateTime:
 			if(sourceJSON.type != JSONObject.Type.STRING) {
 				throw new InvalidCastException("value is not a string");
 			}
-			return DateTime.Parse(sourceJSON.str);
+			return DateTime.Parse(sourceJSON.str, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
 		case TypeCode.String:
 			if(sourceJSON.type == JSONObject.Type.NULL) {
 				return null;
@@ -286,7 +302,7 @@ public class JSONObjectSerializer {
 					}
 				}
 
-				foreach(FieldInfo fieldInfo in targetType.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)) {
+				foreach(FieldInfo fieldInfo in containerObject.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)) {
 					if(IsSerializeField(fieldInfo)) {
 						try {
 							JSONObject json = sourceJSON.GetField(fieldInfo.Name);
@@ -301,7 +317,7 @@ public class JSONObjectSerializer {
 						}
 					}
 				}
-				foreach(PropertyInfo propertyInfo in targetType.GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)) {
+				foreach(PropertyInfo propertyInfo in containerObject.GetType().GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)) {
 					if(IsSerializeProperty(propertyInfo)) {
 						try {
 							JSONObject json = sourceJSON.GetField(propertyInfo.Name);
@@ -348,7 +364,7 @@ public class JSONObjectSerializer {
 	/// throws, although callers also wrap the rethrown SerializationException again.
 	/// </summary>
 	protected virtual void OnException(string sourceField, Exception ex) {
-		OnExceptionRethrow(sourceField + ex.Message, ex);
+		OnExceptionRethrow(sourceField, ex);
 	}
 
 	protected void OnExceptionRethrow(string sourceField, Exception ex) {
