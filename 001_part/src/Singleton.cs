@@ -4,7 +4,7 @@ using UnityEngine;
 /// 基底(シングルトンにしたいものは継承させたい</summary>
 public class Singleton<T> : MonoBehaviour where T : Component
 {
-    protected static T m_Instacne; //インスタンス
+    protected static T m_Instance; //インスタンス
     static bool m_IsDestroy; //破棄済みか
 
     // インスタンス
@@ -12,14 +12,14 @@ public class Singleton<T> : MonoBehaviour where T : Component
     {
         get
         {
-            if (m_Instacne == null)
+            if (m_Instance == null)
             {
-                // AddComponent runs Awake right away, which sets m_Instacne before the return
+                // AddComponent runs Awake right away, which sets m_Instance before the return
                 // below.
                 new GameObject(typeof(T).Name).AddComponent<T>();
             }
 
-            return m_Instacne;
+            return m_Instance;
         }
     }
 
@@ -31,12 +31,12 @@ public class Singleton<T> : MonoBehaviour where T : Component
     protected virtual bool Awake()
     {
         // 存在するので2個目以降は壊していく
-        if (m_Instacne != null)
+        if (m_Instance != null)
         {
             Destroy(gameObject);
             return false;
         }
-        m_Instacne = this as T;
+        m_Instance = this as T;
         m_IsDestroy = false;
         return true;
     }
@@ -46,9 +46,9 @@ public class Singleton<T> : MonoBehaviour where T : Component
     protected virtual void OnDestroy()
     {
         // A destroyed duplicate must not clear the live instance.
-        if (m_Instacne == this)
+        if (m_Instance == this)
         {
-            m_Instacne = null;
+            m_Instance = null;
             m_IsDestroy = true;
         }
     }
