@@ -117,25 +117,25 @@ public class main_menu : MonoBehaviour//メインメニュー(title画面)
                 stage.serverStageDetail = new ServerStageDetail[serverInfoRes.serverInfo.Count];
                 for (int i = 0; i < serverInfoRes.serverInfo.Count; i++)
                 {
-                    var geti = new ServerStageDetail();
-                    stage.serverStageDetail[i] = geti;
+                    var serverStageDetail = new ServerStageDetail();
+                    stage.serverStageDetail[i] = serverStageDetail;
                     // Deep-copies hints, pieces and cubes into new objects so the built stage does
                     // not share arrays with serverInfoRes.
-                    geti.serverStageHintDetail = new ServerStageHintDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverStageHintDetail.Length];
-                    geti.serverPuzzleDetail = new ServerPuzzleDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail.Length];
+                    serverStageDetail.serverStageHintDetail = new ServerStageHintDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverStageHintDetail.Length];
+                    serverStageDetail.serverPuzzleDetail = new ServerPuzzleDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail.Length];
 
-                    for (int g = 0; g < geti.serverStageHintDetail.Length; g++)
+                    for (int g = 0; g < serverStageDetail.serverStageHintDetail.Length; g++)
                     {
                         var serverStageHintDetail = new ServerStageHintDetail();
-                        geti.serverStageHintDetail[g] = serverStageHintDetail;
+                        serverStageDetail.serverStageHintDetail[g] = serverStageHintDetail;
                         serverStageHintDetail.posX = serverInfoRes.serverInfo[i].serverStageDetail.serverStageHintDetail[g].posX;
                         serverStageHintDetail.posY = serverInfoRes.serverInfo[i].serverStageDetail.serverStageHintDetail[g].posY;
                     }
 
-                    for (int p = 0; p < geti.serverPuzzleDetail.Length; p++)
+                    for (int p = 0; p < serverStageDetail.serverPuzzleDetail.Length; p++)
                     {
                         var serverPuzzleDetail = new ServerPuzzleDetail();
-                        geti.serverPuzzleDetail[p] = serverPuzzleDetail;
+                        serverStageDetail.serverPuzzleDetail[p] = serverPuzzleDetail;
                         serverPuzzleDetail.posX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].posX;
                         serverPuzzleDetail.posY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].posY;
                         serverPuzzleDetail.posZ = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].posZ;
@@ -146,11 +146,11 @@ public class main_menu : MonoBehaviour//メインメニュー(title画面)
                         serverPuzzleDetail.colliderOffsetY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].colliderOffsetY;
                         serverPuzzleDetail.colliderSizeX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].colliderSizeX;
                         serverPuzzleDetail.colliderSizeY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].colliderSizeY;
-                        geti.serverPuzzleDetail[p].serverCubeDetail = new ServerCubeDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail.Length];
+                        serverStageDetail.serverPuzzleDetail[p].serverCubeDetail = new ServerCubeDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail.Length];
                         for (int h = 0; h < serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail.Length; h++)
                         {
                             var serverCubeDetail = new ServerCubeDetail();
-                            geti.serverPuzzleDetail[p].serverCubeDetail[h] = serverCubeDetail;
+                            serverStageDetail.serverPuzzleDetail[p].serverCubeDetail[h] = serverCubeDetail;
                             serverCubeDetail.posX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail[h].posX;
                             serverCubeDetail.posY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail[h].posY;
                             serverCubeDetail.posZ = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail[h].posZ;
@@ -177,23 +177,23 @@ public class main_menu : MonoBehaviour//メインメニュー(title画面)
                     stage.serverStageDetail = new ServerStageDetail[serverInfoRes.serverInfo.Count];
                     for (int i = 0; i < serverInfoRes.serverInfo.Count; i++)
                     {
-                        var geti = new ServerStageDetail();
-                        stage.serverStageDetail[i] = geti;
-                        geti.serverStageHintDetail = new ServerStageHintDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverStageHintDetail.Length];
-                        geti.serverPuzzleDetail = new ServerPuzzleDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail.Length];
+                        var serverStageDetail = new ServerStageDetail();
+                        stage.serverStageDetail[i] = serverStageDetail;
+                        serverStageDetail.serverStageHintDetail = new ServerStageHintDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverStageHintDetail.Length];
+                        serverStageDetail.serverPuzzleDetail = new ServerPuzzleDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail.Length];
 
-                        for (int g = 0; g < geti.serverStageHintDetail.Length; g++)
+                        for (int g = 0; g < serverStageDetail.serverStageHintDetail.Length; g++)
                         {
                             var serverStageHintDetail = new ServerStageHintDetail();
-                            geti.serverStageHintDetail[g] = serverStageHintDetail;
+                            serverStageDetail.serverStageHintDetail[g] = serverStageHintDetail;
                             serverStageHintDetail.posX = serverInfoRes.serverInfo[i].serverStageDetail.serverStageHintDetail[g].posX;
                             serverStageHintDetail.posY = serverInfoRes.serverInfo[i].serverStageDetail.serverStageHintDetail[g].posY;
                         }
 
-                        for (int p = 0; p < geti.serverPuzzleDetail.Length; p++)
+                        for (int p = 0; p < serverStageDetail.serverPuzzleDetail.Length; p++)
                         {
                             var serverPuzzleDetail = new ServerPuzzleDetail();
-                            geti.serverPuzzleDetail[p] = serverPuzzleDetail;
+                            serverStageDetail.serverPuzzleDetail[p] = serverPuzzleDetail;
                             serverPuzzleDetail.posX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].posX;
                             serverPuzzleDetail.posY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].posY;
                             serverPuzzleDetail.posZ = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].posZ;
@@ -204,11 +204,11 @@ public class main_menu : MonoBehaviour//メインメニュー(title画面)
                             serverPuzzleDetail.colliderOffsetY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].colliderOffsetY;
                             serverPuzzleDetail.colliderSizeX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].colliderSizeX;
                             serverPuzzleDetail.colliderSizeY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].colliderSizeY;
-                            geti.serverPuzzleDetail[p].serverCubeDetail = new ServerCubeDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail.Length];
+                            serverStageDetail.serverPuzzleDetail[p].serverCubeDetail = new ServerCubeDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail.Length];
                             for (int h = 0; h < serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail.Length; h++)
                             {
                                 var serverCubeDetail = new ServerCubeDetail();
-                                geti.serverPuzzleDetail[p].serverCubeDetail[h] = serverCubeDetail;
+                                serverStageDetail.serverPuzzleDetail[p].serverCubeDetail[h] = serverCubeDetail;
                                 serverCubeDetail.posX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail[h].posX;
                                 serverCubeDetail.posY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail[h].posY;
                                 serverCubeDetail.posZ = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail[h].posZ;
@@ -237,23 +237,23 @@ public class main_menu : MonoBehaviour//メインメニュー(title画面)
                     stage.serverStageDetail = new ServerStageDetail[serverInfoRes.serverInfo.Count];
                     for (int i = 0; i < serverInfoRes.serverInfo.Count; i++)
                     {
-                        var geti = new ServerStageDetail();
-                        stage.serverStageDetail[i] = geti;
-                        geti.serverStageHintDetail = new ServerStageHintDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverStageHintDetail.Length];
-                        geti.serverPuzzleDetail = new ServerPuzzleDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail.Length];
+                        var serverStageDetail = new ServerStageDetail();
+                        stage.serverStageDetail[i] = serverStageDetail;
+                        serverStageDetail.serverStageHintDetail = new ServerStageHintDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverStageHintDetail.Length];
+                        serverStageDetail.serverPuzzleDetail = new ServerPuzzleDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail.Length];
 
-                        for (int g = 0; g < geti.serverStageHintDetail.Length; g++)
+                        for (int g = 0; g < serverStageDetail.serverStageHintDetail.Length; g++)
                         {
                             var serverStageHintDetail = new ServerStageHintDetail();
-                            geti.serverStageHintDetail[g] = serverStageHintDetail;
+                            serverStageDetail.serverStageHintDetail[g] = serverStageHintDetail;
                             serverStageHintDetail.posX = serverInfoRes.serverInfo[i].serverStageDetail.serverStageHintDetail[g].posX;
                             serverStageHintDetail.posY = serverInfoRes.serverInfo[i].serverStageDetail.serverStageHintDetail[g].posY;
                         }
 
-                        for (int p = 0; p < geti.serverPuzzleDetail.Length; p++)
+                        for (int p = 0; p < serverStageDetail.serverPuzzleDetail.Length; p++)
                         {
                             var serverPuzzleDetail = new ServerPuzzleDetail();
-                            geti.serverPuzzleDetail[p] = serverPuzzleDetail;
+                            serverStageDetail.serverPuzzleDetail[p] = serverPuzzleDetail;
                             serverPuzzleDetail.posX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].posX;
                             serverPuzzleDetail.posY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].posY;
                             serverPuzzleDetail.posZ = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].posZ;
@@ -264,11 +264,11 @@ public class main_menu : MonoBehaviour//メインメニュー(title画面)
                             serverPuzzleDetail.colliderOffsetY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].colliderOffsetY;
                             serverPuzzleDetail.colliderSizeX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].colliderSizeX;
                             serverPuzzleDetail.colliderSizeY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].colliderSizeY;
-                            geti.serverPuzzleDetail[p].serverCubeDetail = new ServerCubeDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail.Length];
+                            serverStageDetail.serverPuzzleDetail[p].serverCubeDetail = new ServerCubeDetail[serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail.Length];
                             for (int h = 0; h < serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail.Length; h++)
                             {
                                 var serverCubeDetail = new ServerCubeDetail();
-                                geti.serverPuzzleDetail[p].serverCubeDetail[h] = serverCubeDetail;
+                                serverStageDetail.serverPuzzleDetail[p].serverCubeDetail[h] = serverCubeDetail;
                                 serverCubeDetail.posX = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail[h].posX;
                                 serverCubeDetail.posY = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail[h].posY;
                                 serverCubeDetail.posZ = serverInfoRes.serverInfo[i].serverStageDetail.serverPuzzleDetail[p].serverCubeDetail[h].posZ;
