@@ -96,7 +96,7 @@ public class stage_button : MonoBehaviour {
         if (PlayerPrefs.GetInt("stage" + (int.Parse(text.text) - 1)) == 1 || text.text == "1")
         {
 			FindObjectOfType<audio>().play("button");
-            stage.stage_N = int.Parse(text.text.ToString());
+            stage.stage_N = int.Parse(text.text);
             SceneManager.LoadScene("game");
         }
     }

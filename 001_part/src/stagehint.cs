@@ -64,9 +64,7 @@ public class stagehint : MonoBehaviour {
 			for (int i = puzzles.Count - 1; i >= 0; i--) {	
 				if (!puzzles [i]) {
 					puzzles [i] = true;
-					string name;
-					name = "puzzle" + (i + 1).ToString ();
-					puzzle = GameObject.Find (name);
+					puzzle = GameObject.Find ("puzzle" + (i + 1).ToString ());
 					curPos = pos[i];
 					curPos.z = -1;
 					break;
