@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 8, 9, 10 and 12: dragging pieces onto the board, clearing, undo and hint.
+/// Dragging pieces onto the board, clearing, undo and hint.
 /// </summary>
 public class piece_tests
 {

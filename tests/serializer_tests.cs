@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 17 and 18: the serializer library and Nullable.
+/// The serializer library and Nullable.
 /// </summary>
 public class serializer_tests
 {

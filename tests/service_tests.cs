@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 14 and 15: sounds and analytics.
+/// Sounds and analytics.
 /// </summary>
 public class service_tests
 {

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 6, 7, 11, 13 and 16: building, resetting and leaving a stage, and the stage file.
+/// Building, resetting and leaving a stage, and the stage file.
 /// </summary>
 public class stage_tests
 {

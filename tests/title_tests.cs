@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 1 to 5: the title screen.
+/// The title screen.
 /// </summary>
 public class title_tests
 {
