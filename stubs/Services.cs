@@ -49,12 +49,13 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Starts an HTTP GET at once.</summary>
+    /// Starts an HTTP GET at once; as in the engine, it is not done before the next frame.</summary>
     public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         readonly Task<string> request;
+        readonly float started = Time.time;
 
         public WWW(string url) { request = client.GetStringAsync(url, cancel.Token); }
 
@@ -62,7 +63,7 @@ namespace UnityEngine
         /// Cancels the request if it still runs.</summary>
         public void Dispose() { cancel.Cancel(); cancel.Dispose(); }
 
-        public bool isDone { get { return request.IsCompleted; } }
+        public bool isDone { get { return Time.time > started && request.IsCompleted; } }
         public string error { get { return request.IsCompleted && !request.IsCompletedSuccessfully ? request.Exception?.GetBaseException().Message ?? "canceled" : null; } }
         public string text { get { return request.Result; } }
     }
